@@ -10,8 +10,7 @@
 bool http_get(const std::string& url, HttpResponse& out, std::string& err) {
     size_t sep = url.find("://");
     if (sep == std::string::npos) { err = "not a URL: " + url; return false; }
-    std::string scheme = url.substr(0, sep);
-    for (auto& c : scheme) c = (char)std::tolower((unsigned char)c);
+    std::string scheme = lower(url.substr(0, sep));
     if (scheme != "http" && scheme != "https") { err = "not an http(s) URL: " + url; return false; }
     size_t start = sep + 3, end = url.find_first_of("/?#", start);
     std::string authority = url.substr(start, end == std::string::npos ? std::string::npos : end - start);

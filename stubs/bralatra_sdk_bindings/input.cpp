@@ -6,28 +6,6 @@
 
 namespace {
 
-template <class F> RustBuffer guarded(RustCallStatus* st, F body) {
-    try {
-        return body();
-    } catch (const FfiError& e) {
-        Writer w;
-        w.i32(e.tag);
-        w.str(e.message);
-        st->code = 1;
-        st->error_buf = to_buffer(w.b);
-    } catch (const std::exception& e) {
-        std::string m = e.what();
-        st->code = 2;
-        st->error_buf = to_buffer(Bytes(m.begin(), m.end()));
-    }
-    return RustBuffer{0, 0, nullptr};
-}
-
-std::string lower(std::string s) {
-    for (auto& c : s) c = (char)std::tolower((unsigned char)c);
-    return s;
-}
-
 bool starts_with(const std::string& s, const char* p) { return s.compare(0, std::strlen(p), p) == 0; }
 
 std::string pct_decode(const std::string& s) {
@@ -252,6 +230,5 @@ Writer parse(std::string s) {
 
 extern "C" RustBuffer uniffi_bralatra_sdk_bindings_fn_func_parse_input(RustBuffer s, RustCallStatus* st) {
     std::string input = take_string(s);
-    log_line("parse_input: " + input);
-    return guarded(st, [&] { return to_buffer(parse(input).b); });
+    return served(st, "parse_input", [&] { return to_buffer(parse(input).b); });
 }

@@ -5,23 +5,6 @@
 
 namespace {
 
-template <class F> RustBuffer guarded(RustCallStatus* st, F body) {
-    try {
-        return body();
-    } catch (const FfiError& e) {
-        Writer w;
-        w.i32(e.tag);
-        w.str(e.message);
-        st->code = 1;
-        st->error_buf = to_buffer(w.b);
-    } catch (const std::exception& e) {
-        std::string m = e.what();
-        st->code = 2;
-        st->error_buf = to_buffer(Bytes(m.begin(), m.end()));
-    }
-    return RustBuffer{0, 0, nullptr};
-}
-
 // Error tags of LnUrlPayException, LnUrlWithdrawException and LnUrlAuthException.
 enum { PAY_ALREADY_PAID = 1, PAY_GENERIC, PAY_INVALID_AMOUNT, PAY_INVALID_INVOICE, PAY_INVALID_NETWORK,
     PAY_INVOICE_EXPIRED = 7, PAY_SERVICE_CONNECTIVITY = 12, PAY_INSUFFICIENT_BALANCE };
@@ -154,8 +137,7 @@ Writer auth(Node& node, Reader& r) {
     std::string url = r.str();
 
     size_t sep = url.find("://");
-    std::string scheme = url.substr(0, sep);
-    for (auto& c : scheme) c = (char)std::tolower((unsigned char)c);
+    std::string scheme = lower(url.substr(0, sep));
     if (sep == std::string::npos || (scheme != "http" && scheme != "https"))
         throw FfiError{AUTH_INVALID_URI, "not an http(s) URL: " + url};
     std::string authority = url.substr(sep + 3, url.find_first_of("/?#", sep + 3) - sep - 3);
@@ -182,8 +164,7 @@ Writer auth(Node& node, Reader& r) {
 
 template <class F> RustBuffer method(const char* name, void* ptr, RustBuffer arg, RustCallStatus* st, F body) {
     Bytes b = take_bytes(arg);
-    log_line(name);
-    return guarded(st, [&] {
+    return served(st, name, [&] {
         Reader r{b.data(), b.size()};
         return to_buffer(body(*static_cast<Node*>(ptr), r).b);
     });

@@ -10,7 +10,6 @@
 #include <filesystem>
 #include <fstream>
 #include <sstream>
-#include <type_traits>
 #include <openssl/evp.h>
 
 namespace fs = std::filesystem;
@@ -25,33 +24,6 @@ const uint64_t SWAP_OUT_MIN_SAT = 50000, SWAP_OUT_MAX_SAT = 10000000;
 const int64_t SWAP_IN_MIN_SAT = 10000, SWAP_IN_MAX_SAT = 4000000;
 
 int64_t now() { return (int64_t)std::time(nullptr); }
-
-std::string lower(std::string s) {
-    for (auto& c : s) c = (char)std::tolower((unsigned char)c);
-    return s;
-}
-
-// Runs a call body: FfiError -> status 1 (tag + message), other exceptions -> status 2; logs a line.
-template <class F> auto served(RustCallStatus* st, const char* name, F body) -> decltype(body()) {
-    using R = decltype(body());
-    try {
-        if constexpr (std::is_void_v<R>) { body(); log_line(std::string(name) + ": ok"); return; }
-        else { R r = body(); log_line(std::string(name) + ": ok"); return r; }
-    } catch (const FfiError& e) {
-        log_line(std::string(name) + " refused: " + e.message, "WARN");
-        Writer w;
-        w.i32(e.tag);
-        w.str(e.message);
-        st->code = 1;
-        st->error_buf = to_buffer(w.b);
-    } catch (const std::exception& e) {
-        log_line(std::string(name) + " failed: " + e.what(), "ERROR");
-        std::string m = e.what();
-        st->code = 2;
-        st->error_buf = to_buffer(Bytes(m.begin(), m.end()));
-    }
-    if constexpr (!std::is_void_v<R>) return R{};
-}
 
 Node& live(void* ptr, int generic_tag) {
     Node& n = *(Node*)ptr;

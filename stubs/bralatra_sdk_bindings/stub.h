@@ -7,6 +7,7 @@
 #include <mutex>
 #include <optional>
 #include <string>
+#include <type_traits>
 #include <vector>
 #include <nlohmann/json.hpp>
 
@@ -65,6 +66,34 @@ std::string take_string(RustBuffer buf);     // a top-level string argument (raw
 
 // Logs a line to the registered LogStream, if any.
 void log_line(const std::string& line, const std::string& level = "INFO");
+
+inline std::string lower(std::string s) {
+    for (auto& c : s) c = (char)std::tolower((unsigned char)c);
+    return s;
+}
+
+// Runs a call body: FfiError -> status 1 (tag + message), other exceptions -> status 2; logs a line.
+template <class F> auto served(RustCallStatus* st, const char* name, F body) -> decltype(body()) {
+    using R = decltype(body());
+    try {
+        if constexpr (std::is_void_v<R>) { body(); log_line(std::string(name) + ": ok"); return; }
+        else { R r = body(); log_line(std::string(name) + ": ok"); return r; }
+    } catch (const FfiError& e) {
+        log_line(std::string(name) + " refused: " + e.message, "WARN");
+        Writer w;
+        w.i32(e.tag);
+        w.str(e.message);
+        st->code = 1;
+        st->error_buf = to_buffer(w.b);
+    } catch (const std::exception& e) {
+        log_line(std::string(name) + " failed: " + e.what(), "ERROR");
+        std::string m = e.what();
+        st->code = 2;
+        st->error_buf = to_buffer(Bytes(m.begin(), m.end()));
+    }
+    if constexpr (!std::is_void_v<R>) return R{};
+}
+
 void set_log_handle(uint64_t handle);        // frees the previous LogStream handle
 void free_listener(uint64_t handle);         // the EventListener's uniffiFree
 void node_retain(Node* n);                   // one more reference to a node object (connect, clone)
