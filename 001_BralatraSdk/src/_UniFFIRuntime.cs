@@ -252,14 +252,7 @@ abstract class FfiConverter<CsType, FfiType> {
     // Read a C# type from a `ByteBuffer`
     public abstract CsType Read(BigEndianStream stream);
 
-    // Calculate bytes to allocate when creating a `RustBuffer`
-    //
-    // This must return at least as many bytes as the write function will
-    // write. It can return more bytes than needed, for example when writing
-    // Strings we can't know the exact bytes needed until we the UTF-8
-    // encoding, so we pessimistically allocate the largest size possible (3
-    // bytes per codepoint).  Allocating extra bytes is not really a big deal
-    // because the `RustBuffer` is short-lived.
+    // Bytes that Write writes for the value; a buffer is sized from it before writing.
     public abstract int AllocationSize(CsType value);
 
     // Write a C# type to a `ByteBuffer`
@@ -480,54 +473,44 @@ class FfiConverterOptionalSequenceString: FfiConverterOptional<List<string>> {
 }
 
 /// <summary>
-/// The value types need their own classes: T? of a struct is Nullable&lt;T&gt;.
+/// The same for value types, whose T? is Nullable&lt;T&gt;.
 /// </summary>
-class FfiConverterOptionalBoolean: FfiConverterRustBuffer<bool?> {
-    public static FfiConverterOptionalBoolean INSTANCE = new FfiConverterOptionalBoolean();
+class FfiConverterOptionalValue<T>: FfiConverterRustBuffer<T?> where T: struct {
+    readonly FfiConverterPrimitive<T> inner;
 
-    public override bool? Read(BigEndianStream stream) {
+    public FfiConverterOptionalValue(FfiConverterPrimitive<T> inner) {
+        this.inner = inner;
+    }
+
+    public override T? Read(BigEndianStream stream) {
         if (stream.ReadByte() == 0) {
             return null;
         }
-        return FfiConverterBoolean.INSTANCE.Read(stream);
+        return inner.Read(stream);
     }
 
-    public override int AllocationSize(bool? value) {
-        return value == null ? 1 : 1 + FfiConverterBoolean.INSTANCE.AllocationSize(value.Value);
+    public override int AllocationSize(T? value) {
+        return value == null ? 1 : 1 + inner.AllocationSize(value.Value);
     }
 
-    public override void Write(bool? value, BigEndianStream stream) {
+    public override void Write(T? value, BigEndianStream stream) {
         if (value == null) {
             stream.WriteByte(0);
         } else {
             stream.WriteByte(1);
-            FfiConverterBoolean.INSTANCE.Write(value.Value, stream);
+            inner.Write(value.Value, stream);
         }
     }
 }
 
-class FfiConverterOptionalUInt64: FfiConverterRustBuffer<ulong?> {
+class FfiConverterOptionalBoolean: FfiConverterOptionalValue<bool> {
+    public static FfiConverterOptionalBoolean INSTANCE = new FfiConverterOptionalBoolean();
+    FfiConverterOptionalBoolean(): base(FfiConverterBoolean.INSTANCE) {}
+}
+
+class FfiConverterOptionalUInt64: FfiConverterOptionalValue<ulong> {
     public static FfiConverterOptionalUInt64 INSTANCE = new FfiConverterOptionalUInt64();
-
-    public override ulong? Read(BigEndianStream stream) {
-        if (stream.ReadByte() == 0) {
-            return null;
-        }
-        return FfiConverterUInt64.INSTANCE.Read(stream);
-    }
-
-    public override int AllocationSize(ulong? value) {
-        return value == null ? 1 : 1 + FfiConverterUInt64.INSTANCE.AllocationSize(value.Value);
-    }
-
-    public override void Write(ulong? value, BigEndianStream stream) {
-        if (value == null) {
-            stream.WriteByte(0);
-        } else {
-            stream.WriteByte(1);
-            FfiConverterUInt64.INSTANCE.Write(value.Value, stream);
-        }
-    }
+    FfiConverterOptionalUInt64(): base(FfiConverterUInt64.INSTANCE) {}
 }
 
 /// <summary>

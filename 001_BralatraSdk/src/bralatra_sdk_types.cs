@@ -130,26 +130,9 @@ namespace Bralatra.Sdk {
         ulong? htlcMaximumMsat
     ) {}
 
-    class FfiConverterSequenceTypeRouteHintHop: FfiConverterRustBuffer<List<RouteHintHop>> {
+    class FfiConverterSequenceTypeRouteHintHop: FfiConverterSequence<RouteHintHop> {
         public static FfiConverterSequenceTypeRouteHintHop INSTANCE = new FfiConverterSequenceTypeRouteHintHop();
-
-        public override List<RouteHintHop> Read(BigEndianStream stream) {
-            var length = stream.ReadInt();
-            var result = new List<RouteHintHop>(length);
-            for (int i = 0; i < length; i++) {
-                result.Add(FfiConverterTypeRouteHintHop.INSTANCE.Read(stream));
-            }
-            return result;
-        }
-
-        public override int AllocationSize(List<RouteHintHop> value) {
-            return 4 + value.Sum(item => FfiConverterTypeRouteHintHop.INSTANCE.AllocationSize(item));
-        }
-
-        public override void Write(List<RouteHintHop> value, BigEndianStream stream) {
-            stream.WriteInt(value.Count);
-            value.ForEach(item => FfiConverterTypeRouteHintHop.INSTANCE.Write(item, stream));
-        }
+        FfiConverterSequenceTypeRouteHintHop(): base(FfiConverterTypeRouteHintHop.INSTANCE.Read, FfiConverterTypeRouteHintHop.INSTANCE.AllocationSize, FfiConverterTypeRouteHintHop.INSTANCE.Write) {}
     }
 
     public record RouteHint(List<RouteHintHop> hops) {}
@@ -172,26 +155,9 @@ namespace Bralatra.Sdk {
         }
     }
 
-    class FfiConverterSequenceTypeRouteHint: FfiConverterRustBuffer<List<RouteHint>> {
+    class FfiConverterSequenceTypeRouteHint: FfiConverterSequence<RouteHint> {
         public static FfiConverterSequenceTypeRouteHint INSTANCE = new FfiConverterSequenceTypeRouteHint();
-
-        public override List<RouteHint> Read(BigEndianStream stream) {
-            var length = stream.ReadInt();
-            var result = new List<RouteHint>(length);
-            for (int i = 0; i < length; i++) {
-                result.Add(FfiConverterTypeRouteHint.INSTANCE.Read(stream));
-            }
-            return result;
-        }
-
-        public override int AllocationSize(List<RouteHint> value) {
-            return 4 + value.Sum(item => FfiConverterTypeRouteHint.INSTANCE.AllocationSize(item));
-        }
-
-        public override void Write(List<RouteHint> value, BigEndianStream stream) {
-            stream.WriteInt(value.Count);
-            value.ForEach(item => FfiConverterTypeRouteHint.INSTANCE.Write(item, stream));
-        }
+        FfiConverterSequenceTypeRouteHint(): base(FfiConverterTypeRouteHint.INSTANCE.Read, FfiConverterTypeRouteHint.INSTANCE.AllocationSize, FfiConverterTypeRouteHint.INSTANCE.Write) {}
     }
 
     public record LnInvoice(
@@ -482,25 +448,9 @@ namespace Bralatra.Sdk {
         }
     }
 
-    class FfiConverterOptionalTypeSuccessActionProcessed: FfiConverterRustBuffer<SuccessActionProcessed?> {
+    class FfiConverterOptionalTypeSuccessActionProcessed: FfiConverterOptional<SuccessActionProcessed> {
         public static FfiConverterOptionalTypeSuccessActionProcessed INSTANCE = new FfiConverterOptionalTypeSuccessActionProcessed();
-
-        public override SuccessActionProcessed? Read(BigEndianStream stream) {
-            return stream.ReadByte() == 0 ? null : FfiConverterTypeSuccessActionProcessed.INSTANCE.Read(stream);
-        }
-
-        public override int AllocationSize(SuccessActionProcessed? value) {
-            return value == null ? 1 : 1 + FfiConverterTypeSuccessActionProcessed.INSTANCE.AllocationSize(value);
-        }
-
-        public override void Write(SuccessActionProcessed? value, BigEndianStream stream) {
-            if (value == null) {
-                stream.WriteByte(0);
-            } else {
-                stream.WriteByte(1);
-                FfiConverterTypeSuccessActionProcessed.INSTANCE.Write(value, stream);
-            }
-        }
+        FfiConverterOptionalTypeSuccessActionProcessed(): base(FfiConverterTypeSuccessActionProcessed.INSTANCE.Read, FfiConverterTypeSuccessActionProcessed.INSTANCE.AllocationSize, FfiConverterTypeSuccessActionProcessed.INSTANCE.Write) {}
     }
 
     /// <summary>
@@ -530,47 +480,14 @@ namespace Bralatra.Sdk {
         }
     }
 
-    class FfiConverterSequenceTypeTlvEntry: FfiConverterRustBuffer<List<TlvEntry>> {
+    class FfiConverterSequenceTypeTlvEntry: FfiConverterSequence<TlvEntry> {
         public static FfiConverterSequenceTypeTlvEntry INSTANCE = new FfiConverterSequenceTypeTlvEntry();
-
-        public override List<TlvEntry> Read(BigEndianStream stream) {
-            var length = stream.ReadInt();
-            var result = new List<TlvEntry>(length);
-            for (int i = 0; i < length; i++) {
-                result.Add(FfiConverterTypeTlvEntry.INSTANCE.Read(stream));
-            }
-            return result;
-        }
-
-        public override int AllocationSize(List<TlvEntry> value) {
-            return 4 + value.Sum(item => FfiConverterTypeTlvEntry.INSTANCE.AllocationSize(item));
-        }
-
-        public override void Write(List<TlvEntry> value, BigEndianStream stream) {
-            stream.WriteInt(value.Count);
-            value.ForEach(item => FfiConverterTypeTlvEntry.INSTANCE.Write(item, stream));
-        }
+        FfiConverterSequenceTypeTlvEntry(): base(FfiConverterTypeTlvEntry.INSTANCE.Read, FfiConverterTypeTlvEntry.INSTANCE.AllocationSize, FfiConverterTypeTlvEntry.INSTANCE.Write) {}
     }
 
-    class FfiConverterOptionalSequenceTypeTlvEntry: FfiConverterRustBuffer<List<TlvEntry>?> {
+    class FfiConverterOptionalSequenceTypeTlvEntry: FfiConverterOptional<List<TlvEntry>> {
         public static FfiConverterOptionalSequenceTypeTlvEntry INSTANCE = new FfiConverterOptionalSequenceTypeTlvEntry();
-
-        public override List<TlvEntry>? Read(BigEndianStream stream) {
-            return stream.ReadByte() == 0 ? null : FfiConverterSequenceTypeTlvEntry.INSTANCE.Read(stream);
-        }
-
-        public override int AllocationSize(List<TlvEntry>? value) {
-            return value == null ? 1 : 1 + FfiConverterSequenceTypeTlvEntry.INSTANCE.AllocationSize(value);
-        }
-
-        public override void Write(List<TlvEntry>? value, BigEndianStream stream) {
-            if (value == null) {
-                stream.WriteByte(0);
-            } else {
-                stream.WriteByte(1);
-                FfiConverterSequenceTypeTlvEntry.INSTANCE.Write(value, stream);
-            }
-        }
+        FfiConverterOptionalSequenceTypeTlvEntry(): base(FfiConverterSequenceTypeTlvEntry.INSTANCE.Read, FfiConverterSequenceTypeTlvEntry.INSTANCE.AllocationSize, FfiConverterSequenceTypeTlvEntry.INSTANCE.Write) {}
     }
 
     public record OpeningFeeParams(
@@ -615,47 +532,14 @@ namespace Bralatra.Sdk {
         }
     }
 
-    class FfiConverterOptionalTypeOpeningFeeParams: FfiConverterRustBuffer<OpeningFeeParams?> {
+    class FfiConverterOptionalTypeOpeningFeeParams: FfiConverterOptional<OpeningFeeParams> {
         public static FfiConverterOptionalTypeOpeningFeeParams INSTANCE = new FfiConverterOptionalTypeOpeningFeeParams();
-
-        public override OpeningFeeParams? Read(BigEndianStream stream) {
-            return stream.ReadByte() == 0 ? null : FfiConverterTypeOpeningFeeParams.INSTANCE.Read(stream);
-        }
-
-        public override int AllocationSize(OpeningFeeParams? value) {
-            return value == null ? 1 : 1 + FfiConverterTypeOpeningFeeParams.INSTANCE.AllocationSize(value);
-        }
-
-        public override void Write(OpeningFeeParams? value, BigEndianStream stream) {
-            if (value == null) {
-                stream.WriteByte(0);
-            } else {
-                stream.WriteByte(1);
-                FfiConverterTypeOpeningFeeParams.INSTANCE.Write(value, stream);
-            }
-        }
+        FfiConverterOptionalTypeOpeningFeeParams(): base(FfiConverterTypeOpeningFeeParams.INSTANCE.Read, FfiConverterTypeOpeningFeeParams.INSTANCE.AllocationSize, FfiConverterTypeOpeningFeeParams.INSTANCE.Write) {}
     }
 
-    class FfiConverterSequenceTypeOpeningFeeParams: FfiConverterRustBuffer<List<OpeningFeeParams>> {
+    class FfiConverterSequenceTypeOpeningFeeParams: FfiConverterSequence<OpeningFeeParams> {
         public static FfiConverterSequenceTypeOpeningFeeParams INSTANCE = new FfiConverterSequenceTypeOpeningFeeParams();
-
-        public override List<OpeningFeeParams> Read(BigEndianStream stream) {
-            var length = stream.ReadInt();
-            var result = new List<OpeningFeeParams>(length);
-            for (int i = 0; i < length; i++) {
-                result.Add(FfiConverterTypeOpeningFeeParams.INSTANCE.Read(stream));
-            }
-            return result;
-        }
-
-        public override int AllocationSize(List<OpeningFeeParams> value) {
-            return 4 + value.Sum(item => FfiConverterTypeOpeningFeeParams.INSTANCE.AllocationSize(item));
-        }
-
-        public override void Write(List<OpeningFeeParams> value, BigEndianStream stream) {
-            stream.WriteInt(value.Count);
-            value.ForEach(item => FfiConverterTypeOpeningFeeParams.INSTANCE.Write(item, stream));
-        }
+        FfiConverterSequenceTypeOpeningFeeParams(): base(FfiConverterTypeOpeningFeeParams.INSTANCE.Read, FfiConverterTypeOpeningFeeParams.INSTANCE.AllocationSize, FfiConverterTypeOpeningFeeParams.INSTANCE.Write) {}
     }
 
     public record OpeningFeeParamsMenu(List<OpeningFeeParams> values) {}
@@ -735,26 +619,9 @@ namespace Bralatra.Sdk {
         }
     }
 
-    class FfiConverterSequenceTypePayment: FfiConverterRustBuffer<List<Payment>> {
+    class FfiConverterSequenceTypePayment: FfiConverterSequence<Payment> {
         public static FfiConverterSequenceTypePayment INSTANCE = new FfiConverterSequenceTypePayment();
-
-        public override List<Payment> Read(BigEndianStream stream) {
-            var length = stream.ReadInt();
-            var result = new List<Payment>(length);
-            for (int i = 0; i < length; i++) {
-                result.Add(FfiConverterTypePayment.INSTANCE.Read(stream));
-            }
-            return result;
-        }
-
-        public override int AllocationSize(List<Payment> value) {
-            return 4 + value.Sum(item => FfiConverterTypePayment.INSTANCE.AllocationSize(item));
-        }
-
-        public override void Write(List<Payment> value, BigEndianStream stream) {
-            stream.WriteInt(value.Count);
-            value.ForEach(item => FfiConverterTypePayment.INSTANCE.Write(item, stream));
-        }
+        FfiConverterSequenceTypePayment(): base(FfiConverterTypePayment.INSTANCE.Read, FfiConverterTypePayment.INSTANCE.AllocationSize, FfiConverterTypePayment.INSTANCE.Write) {}
     }
 
     public record LogEntry(string line, string level) {}
@@ -938,47 +805,14 @@ namespace Bralatra.Sdk {
         }
     }
 
-    class FfiConverterSequenceTypeMetadataFilter: FfiConverterRustBuffer<List<MetadataFilter>> {
+    class FfiConverterSequenceTypeMetadataFilter: FfiConverterSequence<MetadataFilter> {
         public static FfiConverterSequenceTypeMetadataFilter INSTANCE = new FfiConverterSequenceTypeMetadataFilter();
-
-        public override List<MetadataFilter> Read(BigEndianStream stream) {
-            var length = stream.ReadInt();
-            var result = new List<MetadataFilter>(length);
-            for (int i = 0; i < length; i++) {
-                result.Add(FfiConverterTypeMetadataFilter.INSTANCE.Read(stream));
-            }
-            return result;
-        }
-
-        public override int AllocationSize(List<MetadataFilter> value) {
-            return 4 + value.Sum(item => FfiConverterTypeMetadataFilter.INSTANCE.AllocationSize(item));
-        }
-
-        public override void Write(List<MetadataFilter> value, BigEndianStream stream) {
-            stream.WriteInt(value.Count);
-            value.ForEach(item => FfiConverterTypeMetadataFilter.INSTANCE.Write(item, stream));
-        }
+        FfiConverterSequenceTypeMetadataFilter(): base(FfiConverterTypeMetadataFilter.INSTANCE.Read, FfiConverterTypeMetadataFilter.INSTANCE.AllocationSize, FfiConverterTypeMetadataFilter.INSTANCE.Write) {}
     }
 
-    class FfiConverterOptionalSequenceTypeMetadataFilter: FfiConverterRustBuffer<List<MetadataFilter>?> {
+    class FfiConverterOptionalSequenceTypeMetadataFilter: FfiConverterOptional<List<MetadataFilter>> {
         public static FfiConverterOptionalSequenceTypeMetadataFilter INSTANCE = new FfiConverterOptionalSequenceTypeMetadataFilter();
-
-        public override List<MetadataFilter>? Read(BigEndianStream stream) {
-            return stream.ReadByte() == 0 ? null : FfiConverterSequenceTypeMetadataFilter.INSTANCE.Read(stream);
-        }
-
-        public override int AllocationSize(List<MetadataFilter>? value) {
-            return value == null ? 1 : 1 + FfiConverterSequenceTypeMetadataFilter.INSTANCE.AllocationSize(value);
-        }
-
-        public override void Write(List<MetadataFilter>? value, BigEndianStream stream) {
-            if (value == null) {
-                stream.WriteByte(0);
-            } else {
-                stream.WriteByte(1);
-                FfiConverterSequenceTypeMetadataFilter.INSTANCE.Write(value, stream);
-            }
-        }
+        FfiConverterOptionalSequenceTypeMetadataFilter(): base(FfiConverterSequenceTypeMetadataFilter.INSTANCE.Read, FfiConverterSequenceTypeMetadataFilter.INSTANCE.AllocationSize, FfiConverterSequenceTypeMetadataFilter.INSTANCE.Write) {}
     }
 
     public record ListPaymentsRequest(List<MetadataFilter>? metadataFilters = null) {}
