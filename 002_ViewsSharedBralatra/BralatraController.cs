@@ -23,7 +23,15 @@ public class BralatraController(BralatraService service) : Controller
     {
         if (!ModelState.IsValid)
             return View(vm);
-        service.SetSettings(storeId, new BralatraSettings(vm.ApiKey!, vm.Mnemonic!, vm.InviteCode));
+        try
+        {
+            service.SetSettings(storeId, new BralatraSettings(vm.ApiKey!, vm.Mnemonic!, vm.InviteCode));
+        }
+        catch (SdkException e)
+        {
+            ModelState.AddModelError("", e.Message);
+            return View(vm);
+        }
         return RedirectToAction(nameof(Info), new { storeId });
     }
 

@@ -39,14 +39,20 @@ public class PagesTests
     }
 
     [Fact]
-    public async Task Configure_EmptyApiKey_ShowsMessageAndSavesNothing()
+    public async Task Configure_EmptyApiKeyOrRefusedMnemonic_ShowsMessageAndSavesNothing()
     {
         using var host = TestHost.New();
-        var response = await host.Post($"{Base}/configure", new() { ["ApiKey"] = "", ["Mnemonic"] = TestHost.Mnemonic });
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        Assert.Contains("The API key is required.", await response.Content.ReadAsStringAsync());
-        Assert.Null(host.Service.GetClient("s1"));
-        Assert.False(Directory.Exists(Path.Combine(host.DataDir, "Plugins", "Bralatra", "s1")));
+        const string refused = "abandon ability able about above absent absorb abstract absurd abuse access";
+        var message = Assert.ThrowsAny<SdkException>(() => BralatraSdkMethods.MnemonicToSeed(refused)).Message;
+        foreach (var (apiKey, mnemonic, shown) in new[] { ("", TestHost.Mnemonic, "The API key is required."), ("key-1", refused, HtmlEncoder.Default.Encode(message)) })
+        {
+            var response = await host.Post($"{Base}/configure", new() { ["ApiKey"] = apiKey, ["Mnemonic"] = mnemonic });
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains(shown, await response.Content.ReadAsStringAsync());
+            Assert.Null(host.Service.GetClient("s1"));
+            Assert.Null(host.Service.GetSettings("s1"));
+        }
+        Assert.NotNull(await host.Connect("s1"));
     }
 
     [Fact]
