@@ -1,6 +1,8 @@
 // A plain stand-in for an LNURL service: LNURL-pay, LNURL-withdraw and LNURL-auth endpoints,
 // issued k1 values kept in memory.
 using System.Collections.Concurrent;
+using System.Globalization;
+using System.Numerics;
 using System.Security.Cryptography;
 using System.Text.Json;
 
@@ -82,11 +84,36 @@ public static class LnurlServer
         app.MapGet("/login", (string? k1, string? sig, string? key) =>
         {
             if (string.IsNullOrEmpty(sig) || string.IsNullOrEmpty(key)) return Error("Missing sig or key");
-            return k1 != null && issued.TryRemove(new KeyValuePair<string, string>(k1, "login"))
+            if (k1 == null || !issued.TryGetValue(k1, out var kind) || kind != "login") return Error("Unknown or used k1");
+            if (!SignedBy(k1, sig, key)) return Error("The signature of k1 does not verify with the key");
+            return issued.TryRemove(new KeyValuePair<string, string>(k1, "login"))
                 ? Results.Json(new { status = "OK" }) : Error("Unknown or used k1");
         });
 
         app.MapGet("/error", () => Error("This LNURL is not available"));
         return app;
+    }
+
+    // LUD-04: sig is the DER-encoded ECDSA signature of k1's 32 bytes by key, a compressed secp256k1 public key.
+    static bool SignedBy(string k1, string sig, string key)
+    {
+        try
+        {
+            using var ec = ECDsa.Create(new ECParameters { Curve = ECCurve.CreateFromFriendlyName("secp256k1"), Q = Decompress(Convert.FromHexString(key)) });
+            return ec.VerifyHash(Convert.FromHexString(k1), Convert.FromHexString(sig), DSASignatureFormat.Rfc3279DerSequence);
+        }
+        catch (Exception e) when (e is FormatException or CryptographicException) { return false; }
+    }
+
+    /// <summary>The point of a compressed secp256k1 key: y from y² = x³ + 7 mod p, its parity from the 02/03 prefix.</summary>
+    public static ECPoint Decompress(byte[] key)
+    {
+        if (key.Length != 33 || key[0] is not (2 or 3)) throw new FormatException("not a compressed public key");
+        var p = BigInteger.Parse("0FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFEFFFFFC2F", NumberStyles.HexNumber);
+        var x = new BigInteger(key.AsSpan(1), isUnsigned: true, isBigEndian: true);
+        var y = BigInteger.ModPow((BigInteger.ModPow(x, 3, p) + 7) % p, (p + 1) / 4, p);
+        if (y.IsEven != (key[0] == 2)) y = p - y;
+        var yb = y.ToByteArray(isUnsigned: true, isBigEndian: true);
+        return new ECPoint { X = key[1..], Y = [.. new byte[32 - yb.Length], .. yb] };
     }
 }

@@ -1,5 +1,4 @@
 using System.Globalization;
-using System.Numerics;
 using System.Security.Cryptography;
 using System.Text;
 using Bralatra.Sdk;
@@ -263,16 +262,10 @@ public class NodeTests
             acc = acc << 5 | Z.IndexOf(c); bits += 5;
             if (bits >= 8) { bits -= 8; sig.Add((byte)(acc >> bits)); acc &= (1 << bits) - 1; }
         }
-        var p = BigInteger.Parse("0FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFEFFFFFC2F", NumberStyles.HexNumber);
-        var key = Convert.FromHexString(nodeId);
-        var x = new BigInteger(key.AsSpan(1), isUnsigned: true, isBigEndian: true);
-        var y = BigInteger.ModPow((BigInteger.ModPow(x, 3, p) + 7) % p, (p + 1) / 4, p);
-        if (y.IsEven != (key[0] == 2)) y = p - y;
-        var yb = y.ToByteArray(isUnsigned: true, isBigEndian: true);
         using var ec = ECDsa.Create(new ECParameters
         {
             Curve = ECCurve.CreateFromValue("1.3.132.0.10"),
-            Q = new ECPoint { X = key[1..], Y = new byte[32 - yb.Length].Concat(yb).ToArray() },
+            Q = LnurlServer.Decompress(Convert.FromHexString(nodeId)),
         });
         var digest = SHA256.HashData(SHA256.HashData(Encoding.UTF8.GetBytes("Lightning Signed Message:" + message)));
         return ec.VerifyHash(digest, sig.Skip(1).Take(64).ToArray());
