@@ -262,6 +262,7 @@ internal class FfiConverterTypeLnUrlAuthError : FfiConverterRustBuffer<LnUrlAuth
             default:
                 throw new InternalException(String.Format("invalid error value '{0}' in FfiConverterTypeLnUrlAuthError.Write()", value));
         }
+        FfiConverterString.INSTANCE.Write(value.Message, stream);
     }
 }
 }

@@ -261,6 +261,7 @@ class FfiConverterTypeLnUrlPayError: FfiConverterRustBuffer<LnUrlPayException>, 
             default:
                 throw new InternalException(String.Format("invalid error value '{0}' in FfiConverterTypeLnUrlPayError.Write()", value));
         }
+        FfiConverterString.INSTANCE.Write(value.Message, stream);
     }
 }
 
@@ -455,5 +456,6 @@ class FfiConverterTypeLnUrlWithdrawError: FfiConverterRustBuffer<LnUrlWithdrawEx
             default:
                 throw new InternalException(String.Format("invalid error value '{0}' in FfiConverterTypeLnUrlWithdrawError.Write()", value));
         }
+        FfiConverterString.INSTANCE.Write(value.Message, stream);
     }
 }

@@ -1195,8 +1195,7 @@ namespace Bralatra.Sdk {
                 default:
                     throw new InternalException(String.Format("invalid error value '{0}' in FfiConverterTypeSendPaymentError.Write()", value));
             }
-            // Unlike the older error converters, the message follows the tag, as Read and
-            // AllocationSize expect.
+            // The message follows the tag, as Read and AllocationSize expect.
             FfiConverterString.INSTANCE.Write(value.Message, stream);
         }
     }
@@ -1241,8 +1240,7 @@ namespace Bralatra.Sdk {
                 default:
                     throw new InternalException(String.Format("invalid error value '{0}' in FfiConverterTypeSdkError.Write()", value));
             }
-            // Unlike the older error converters, the message follows the tag, as Read and
-            // AllocationSize expect.
+            // The message follows the tag, as Read and AllocationSize expect.
             FfiConverterString.INSTANCE.Write(value.Message, stream);
         }
     }

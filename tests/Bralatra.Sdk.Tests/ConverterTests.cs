@@ -26,6 +26,10 @@ public class ConverterTests
             1700000000, 3600, new List<RouteHint> { new(new List<RouteHintHop> { hop, hop with { feesBaseMsat = 1 } }) }, 18);
         InputType input = new InputType.Bolt11(invoice);
         Assert.Equivalent(input, RoundTrip(FfiConverterTypeInputType.INSTANCE, input), strict: true);
+
+        Assert.Equal("late", Assert.IsType<LnUrlPayException.InvoiceExpired>(RoundTrip(FfiConverterTypeLnUrlPayError.INSTANCE, new LnUrlPayException.InvoiceExpired("late"))).Message);
+        Assert.Equal("low", Assert.IsType<LnUrlWithdrawException.InvalidAmount>(RoundTrip(FfiConverterTypeLnUrlWithdrawError.INSTANCE, new LnUrlWithdrawException.InvalidAmount("low"))).Message);
+        Assert.Equal("bad", Assert.IsType<LnUrlAuthException.InvalidUri>(RoundTrip(FfiConverterTypeLnUrlAuthError.INSTANCE, new LnUrlAuthException.InvalidUri("bad"))).Message);
     }
 
     [Fact]
