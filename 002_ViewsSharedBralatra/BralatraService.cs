@@ -40,10 +40,18 @@ public class BralatraService : IHostedService
     /// <summary>Connects the store's client with the settings, then saves them.</summary>
     public void SetSettings(string storeId, BralatraSettings settings)
     {
-        if (_clients.TryRemove(storeId, out var old))
-            old.Dispose();
-        Connect(storeId, settings);
-        File.WriteAllText(SettingsFile(storeId), JsonSerializer.Serialize(settings));
+        lock (_clients)
+        {
+            if (_clients.TryRemove(storeId, out var old))
+                old.Dispose();
+            try { Connect(storeId, settings); }
+            catch (SdkException) when (old != null && GetSettings(storeId) is { } saved)
+            {
+                Connect(storeId, saved); // refused settings leave the store connected with its saved ones
+                throw;
+            }
+            File.WriteAllText(SettingsFile(storeId), JsonSerializer.Serialize(settings));
+        }
     }
 
     public Task StartAsync(CancellationToken cancellationToken)

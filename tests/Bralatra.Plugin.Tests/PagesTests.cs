@@ -53,6 +53,8 @@ public class PagesTests
             Assert.Null(host.Service.GetSettings("s1"));
         }
         Assert.NotNull(await host.Connect("s1"));
+        await host.Post($"{Base}/configure", new() { ["ApiKey"] = "key-1", ["Mnemonic"] = refused });
+        Assert.NotNull(host.Service.GetClient("s1")); // a refused save keeps the connected client
     }
 
     [Fact]
