@@ -195,7 +195,7 @@ Writer parse(std::string s) {
     }
     for (const char* scheme : {"lnurlp://", "lnurlw://", "keyauth://"})
         if (starts_with(l, scheme)) return lnurl("http://" + s.substr(std::strlen(scheme)), std::nullopt);
-    if (starts_with(l, "ln")) {
+    if (starts_with(l, "ln") && l.find('@') == std::string::npos) {  // not a lightning address whose user starts with "ln"
         Invoice inv;
         std::string err;
         if (!bolt11_decode(l, inv, err)) throw FfiError{SDK_GENERIC, "invalid BOLT11 invoice: " + err};

@@ -112,6 +112,8 @@ Writer withdraw(Node& node, Reader& r) {
     if (amountMsat < minWithdrawable || amountMsat > maxWithdrawable)
         throw FfiError{WD_INVALID_AMOUNT, "amount " + std::to_string(amountMsat) + " msat is outside " +
                                               std::to_string(minWithdrawable) + ".." + std::to_string(maxWithdrawable)};
+    if (description.value_or(defaultDescription).size() > 639)  // a BOLT11 field's 10-bit length holds at most 1023 words
+        throw FfiError{WD_GENERIC, "the description is longer than the 639 bytes an invoice holds"};
     Invoice inv = node_create_invoice(node, amountMsat, description.value_or(defaultDescription));
     json j = fetch(with_query(callback, "k1=" + url_encode(k1) + "&pr=" + url_encode(inv.bolt11)),
                    WD_SERVICE_CONNECTIVITY, WD_GENERIC);

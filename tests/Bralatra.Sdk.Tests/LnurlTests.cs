@@ -79,6 +79,7 @@ public class LnurlTests : IClassFixture<LnurlServiceFixture>
         Assert.Equal((service.Base + "/lnurlp/alice/callback", (ushort)64, "127.0.0.1", $"alice@{service.Authority}"),
             (pay.data.callback, pay.data.commentAllowed, pay.data.domain, pay.data.lnAddress));
         Assert.Null(pay.bip353Address);
+        Assert.Equal(service.Base + "/lnurlp/lnbits/callback", PayData("lnbits").callback);  // an address whose user starts with "ln"
 
         var withdraw = Assert.IsType<InputType.LnUrlWithdraw>(
             BralatraSdkMethods.ParseInput("lightning:" + Bolt11.EncodeLnurl(service.Base + "/lnurlw"))).data;
@@ -163,6 +164,7 @@ public class LnurlTests : IClassFixture<LnurlServiceFixture>
         using var node = Connect(new Events());
         var data = WithdrawData();
         Assert.Throws<LnUrlWithdrawException.InvalidAmount>(() => node.WithdrawLnurl(new LnUrlWithdrawRequest(data, 500_000_001)));
+        Assert.Throws<LnUrlWithdrawException.Generic>(() => node.WithdrawLnurl(new LnUrlWithdrawRequest(data, 5000, new string('x', 640))));
         Assert.Throws<LnUrlWithdrawException.ServiceConnectivity>(() => node.WithdrawLnurl(new LnUrlWithdrawRequest(data with { callback = Unreachable }, 5000)));
     }
 
