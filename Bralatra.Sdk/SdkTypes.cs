@@ -17,8 +17,8 @@ namespace Bralatra.Sdk {
         void Log(LogEntry l);
     }
 
-    // The converters of the first three enums live in BralatraSdkLiquid.cs; the member order here
-    // gives their wire values (first member = 1).
+    // The converters of the first three enums live in EnumsInputTypeAndAuthError.cs; the member
+    // order here gives their wire values (first member = 1).
     public enum EnvironmentType {
         Production,
         Staging
@@ -118,7 +118,7 @@ namespace Bralatra.Sdk {
     }
 
     /// <summary>
-    /// Its converter is in bralatra_sdk_core.cs and fixes the field order.
+    /// Its converter is in RequestsAndResponses.cs and fixes the field order.
     /// </summary>
     public record RouteHintHop(
         string srcNodeId,
