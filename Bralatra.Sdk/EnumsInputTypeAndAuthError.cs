@@ -17,7 +17,7 @@ internal class FfiConverterTypeEnvironmentType: FfiConverterRustBuffer<Environme
 
     public override int AllocationSize(EnvironmentType value) {
         // Only the 4-byte index is written, whatever the value.
-        return (4);
+        return 4;
     }
 
     public override void Write(EnvironmentType value, BigEndianStream stream) {
@@ -42,7 +42,7 @@ internal class FfiConverterTypeFeeratePreset: FfiConverterRustBuffer<FeeratePres
     }
 
     public override int AllocationSize(FeeratePreset value) {
-        return (4);
+        return 4;
     }
 
     /// <summary>
@@ -68,7 +68,7 @@ internal class FfiConverterTypeHealthCheckStatus: FfiConverterRustBuffer<HealthC
     }
 
     public override int AllocationSize(HealthCheckStatus value) {
-        return (4);
+        return 4;
     }
 
     /// <summary>
@@ -248,13 +248,13 @@ internal class FfiConverterTypeLnUrlAuthError : FfiConverterRustBuffer<LnUrlAuth
     /// </summary>
     public override void Write(LnUrlAuthException value, BigEndianStream stream) {
         switch(value) {
-            case LnUrlAuthException.Generic variantValue:
+            case LnUrlAuthException.Generic:
                 stream.WriteInt(1);
                 break;
-            case LnUrlAuthException.InvalidUri variantValue:
+            case LnUrlAuthException.InvalidUri:
                 stream.WriteInt(2);
                 break;
-            case LnUrlAuthException.ServiceConnectivity variantValue:
+            case LnUrlAuthException.ServiceConnectivity:
                 stream.WriteInt(3);
                 break;
             // Reached for null or for any LnUrlAuthException that is not one of the three nested

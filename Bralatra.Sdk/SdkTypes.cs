@@ -56,7 +56,7 @@ namespace Bralatra.Sdk {
         }
 
         public override int AllocationSize(Network value) {
-            return (4);
+            return 4;
         }
 
         public override void Write(Network value, BigEndianStream stream) {
@@ -82,7 +82,7 @@ namespace Bralatra.Sdk {
         }
 
         public override int AllocationSize(PaymentType value) {
-            return (4);
+            return 4;
         }
 
         public override void Write(PaymentType value, BigEndianStream stream) {
@@ -109,7 +109,7 @@ namespace Bralatra.Sdk {
         }
 
         public override int AllocationSize(PaymentStatus value) {
-            return (4);
+            return 4;
         }
 
         public override void Write(PaymentStatus value, BigEndianStream stream) {

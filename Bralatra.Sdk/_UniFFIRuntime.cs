@@ -436,12 +436,11 @@ class FfiConverterSequence<T>: FfiConverterRustBuffer<List<T>> {
     }
 
     public override int AllocationSize(List<T> value) {
-        var sizeForLength = 4;
-        var sizeForItems = 0;
+        var result = 4;
         foreach (var item in value) {
-            sizeForItems += size(item);
+            result += size(item);
         }
-        return sizeForLength + sizeForItems;
+        return result;
     }
 
     public override void Write(List<T> value, BigEndianStream stream) {
