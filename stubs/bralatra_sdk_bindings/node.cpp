@@ -274,7 +274,7 @@ void* uniffi_bralatra_sdk_bindings_fn_func_connect(RustBuffer req, uint64_t list
             n->maxfeePercent = r.f64();
             r.opt_str();  // nodeConfig.inviteCode: no node registration here
             n->seed = r.bytes();
-            if (n->network < 0 || n->network > 3) throw FfiError{SDK_GENERIC, "unknown network"};
+            if (n->network < NET_BITCOIN || n->network > NET_REGTEST) throw FfiError{SDK_GENERIC, "unknown network"};
             if (n->seed.size() < 16) throw FfiError{SDK_GENERIC, "the seed has " + std::to_string(n->seed.size()) + " bytes, at least 16 are needed"};
             if (n->workingDir.empty()) n->workingDir = ".";
             std::error_code ec;
